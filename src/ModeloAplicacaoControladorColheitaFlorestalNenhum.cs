@@ -13,7 +13,6 @@ using Solribex.Maquina.Controladores.Mensagens.Controladores;
 using Solribex.Maquina.Controladores.Mensagens.ColheitaFlorestal.ControlandoColheitaFlorestalNenhum;
 using Solribex.Maquina.Mensagens;
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados;
-using Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.TipoAplicacao;
 using Solribex.Maquina.Mensagens.ModuloEmbarcado.Componentes.Dados;
 using Solribex.Presentation.View;
 
