@@ -387,8 +387,9 @@ public abstract class ModeloAplicacaoControladorColheitaFlorestal : ModeloAplica
 
     if (resultadoObterDispositivoAplicando.TryGetValue(out var dispositivoAplicando, out var aviso))
     {
-      // The goals command sends ParametrosEditavel, not the editable goal sets, as the applying
-      // device's parameters.
+      dispositivoAplicando.MetasSensor = MetasSensorEditavel;
+      dispositivoAplicando.MetasAlarme = MetasAlarmeEditavel;
+      dispositivoAplicando.MetasIndicador = MetasIndicadorEditavel;
       dispositivoAplicando.Parametros = ParametrosEditavel;
 
       AvisosDispositivoAplicando alterarDispositivoAplicando = await RepositorioDispositivoAplicandoColheitaFlorestal.Alterar(Bus, SessaoDoDispositivo.Identidade.IdentidadeDispositivo, dispositivoAplicando).WithSync();

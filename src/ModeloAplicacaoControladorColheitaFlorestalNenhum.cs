@@ -62,9 +62,10 @@ public class ModeloAplicacaoControladorColheitaFlorestalNenhum(Bus bus, MessageD
 
     protected override async Task Inicializar()
     {
-        // Unlike the harvester variant, the result of initialization is not checked and
-        // ControladorInicializado is not called here.
-        await base.Inicializar<AvisosColheitaFlorestalNenhum, ComandoColheitaFlorestalNenhum, MetasSensorColheitaFlorestal, MetasAlarmeColheitaFlorestal, IndicadoresColheitaFlorestal, SensoresColheitaFlorestal>().WithSync();
+        if (await base.Inicializar<AvisosColheitaFlorestalNenhum, ComandoColheitaFlorestalNenhum, MetasSensorColheitaFlorestal, MetasAlarmeColheitaFlorestal, IndicadoresColheitaFlorestal, SensoresColheitaFlorestal>().WithSync())
+        {
+            ControladorInicializado();
+        }
     }
 
     protected override Task Finalizar() => base.Finalizar<AvisosColheitaFlorestalNenhum>();

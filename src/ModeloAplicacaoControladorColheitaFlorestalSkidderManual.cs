@@ -102,8 +102,11 @@ public class ModeloAplicacaoControladorColheitaFlorestalSkidderManual : ModeloAp
     {
         // Inicializar closes the base generic over this model's warning, command, sensor-goal,
         // alarm-goal, indicator and sensor types.
-        await base.Inicializar<AvisosSkidderManual, ComandoSkidderManual, MetasSensorColheitaFlorestal, MetasAlarmeColheitaFlorestal, IndicadoresColheitaFlorestal, SensoresColheitaFlorestal>()
-            .WithSync();
+        if (await base.Inicializar<AvisosSkidderManual, ComandoSkidderManual, MetasSensorColheitaFlorestal, MetasAlarmeColheitaFlorestal, IndicadoresColheitaFlorestal, SensoresColheitaFlorestal>()
+            .WithSync())
+        {
+            ControladorInicializado();
+        }
     }
 
     /// <summary>
