@@ -14,9 +14,9 @@ using Stubs;
 
 var tipo = Enum.Parse<TipoControladorColheitaFlorestal>(args.FirstOrDefault() ?? nameof(TipoControladorColheitaFlorestal.HarvesterManual));
 using var container = new ControladorModeloAplicacaoColheitaFlorestal().Build();
-var controlador = new ControladorSimulado(container.GetRequiredService<Bus>(), new IdentidadeTipoControlador(FabricaIdentidadeTipoAplicacao.ColheitaFlorestal, (byte)tipo), 4);
-var modelo = container.GetServices<ModeloAplicacaoControladorColheitaFlorestal>()
-    .Single(m => m.IdentidadeTipoControlador == new IdentidadeTipoControlador(FabricaIdentidadeTipoAplicacao.ColheitaFlorestal, (byte)tipo));
+var identidadeTipo = new IdentidadeTipoControlador(FabricaIdentidadeTipoAplicacao.ColheitaFlorestal, (byte)tipo);
+var controlador = new ControladorSimulado(container.GetRequiredService<Bus>(), identidadeTipo, 4);
+var modelo = container.GetServices<ModeloAplicacaoControladorColheitaFlorestal>().Single(m => m.IdentidadeTipoControlador == identidadeTipo);
 modelo.PropertyChanged += (_, e) =>
     Console.WriteLine($"  {e.PropertyName} = {JsonSerializer.Serialize(modelo.GetType().GetProperty(e.PropertyName!)!.GetValue(modelo))}");
 
