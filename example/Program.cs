@@ -6,6 +6,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Solribex.Framework.Aplicacao.Messaging;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.TiposAplicacao;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloColheitaFlorestal.ModeloControlador;
+using Solribex.Maquina.Controladores.Mensagens.ColheitaFlorestal;
 using Solribex.Maquina.Controladores.ModeloAplicacao.ColheitaFlorestal;
 using Solribex.Maquina.Controladores.ModeloAplicacao.ColheitaFlorestal.DependencyInversion;
 using Solribex.Maquina.Mensagens.ModuloControlador.TiposControlador.Dados;
@@ -44,6 +45,7 @@ Console.WriteLine("> Nova sessao");
 controlador.NovaSessao(12, 4);
 
 Passo("Alterar corte de secao", modelo.ComandoAlterarCorteSecao);
+((ComandoColheitaFlorestal)modelo.GetType().GetProperty("ComandoEditavel")!.GetValue(modelo)!).Ligado = true;
 Passo("Alterar comando", modelo.ComandoAlterarComando);
 Passo("Alterar status", modelo.ComandoAlterarStatus);
 Passo("Alterar status da secao 1", modelo.ComandoAlterarStatusSecao, 1);

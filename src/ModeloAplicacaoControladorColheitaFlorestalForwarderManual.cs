@@ -41,15 +41,15 @@ public class ModeloAplicacaoControladorColheitaFlorestalForwarderManual(Bus bus,
 
     public IdentidadeComponente Transistor1 { get; set => OnPropriedadeAlterada(ref field, value, nameof(Transistor1)); } = new();
 
-    public IdentidadeComponente Transistor2 { get; set => OnPropriedadeAlterada(ref field, value, nameof(Transistor2)); }
+    public IdentidadeComponente Transistor2 { get; set => OnPropriedadeAlterada(ref field, value, nameof(Transistor2)); } = new();
 
-    public IdentidadeComponente Transistor3 { get; set => OnPropriedadeAlterada(ref field, value, nameof(Transistor3)); }
+    public IdentidadeComponente Transistor3 { get; set => OnPropriedadeAlterada(ref field, value, nameof(Transistor3)); } = new();
 
-    public IdentidadeComponente Transistor4 { get; set => OnPropriedadeAlterada(ref field, value, nameof(Transistor4)); }
+    public IdentidadeComponente Transistor4 { get; set => OnPropriedadeAlterada(ref field, value, nameof(Transistor4)); } = new();
 
-    public IdentidadeComponente Transistor5 { get; set => OnPropriedadeAlterada(ref field, value, nameof(Transistor5)); }
+    public IdentidadeComponente Transistor5 { get; set => OnPropriedadeAlterada(ref field, value, nameof(Transistor5)); } = new();
 
-    public IdentidadeComponente Transistor6 { get; set => OnPropriedadeAlterada(ref field, value, nameof(Transistor6)); }
+    public IdentidadeComponente Transistor6 { get; set => OnPropriedadeAlterada(ref field, value, nameof(Transistor6)); } = new();
 
     protected override void PreenchendoComponenteTeorico(DispositivoControlando<ParametroTipoAplicacaoColheitaFlorestal> dispositivoControlando)
     {
@@ -81,7 +81,7 @@ public class ModeloAplicacaoControladorColheitaFlorestalForwarderManual(Bus bus,
 
     protected override Task AlterarCorteSecao() => base.AlterarCorteSecao<AvisosForwarderManual>();
 
-    protected override Task AlterarComando() => base.AlterarComando<ComandoForwarderManual>(ComandoAtual);
+    protected override Task AlterarComando() => base.AlterarComando<ComandoForwarderManual>(ComandoEditavel);
 
     protected override Task AlterarStatus() => base.AlterarStatus<AvisosForwarderManual>();
 

@@ -59,21 +59,17 @@ public class ModeloAplicacaoControladorColheitaFlorestalHarvesterManual(Bus bus,
 
     public IdentidadeComponente SensorPosicao { get; set => OnPropriedadeAlterada(ref field, value, nameof(SensorPosicao)); } = new ();
 
-    /// <summary>
-    /// Only Transistor1 starts with a value; Transistor2 to Transistor6 stay null until assigned,
-    /// and a null one is written into its section as is.
-    /// </summary>
     public IdentidadeComponente Transistor1 { get; set => OnPropriedadeAlterada(ref field, value, nameof(Transistor1)); } = new();
 
-    public IdentidadeComponente Transistor2 { get; set => OnPropriedadeAlterada(ref field, value, nameof(Transistor2)); }
+    public IdentidadeComponente Transistor2 { get; set => OnPropriedadeAlterada(ref field, value, nameof(Transistor2)); } = new();
 
-    public IdentidadeComponente Transistor3 { get; set => OnPropriedadeAlterada(ref field, value, nameof(Transistor3)); }
+    public IdentidadeComponente Transistor3 { get; set => OnPropriedadeAlterada(ref field, value, nameof(Transistor3)); } = new();
 
-    public IdentidadeComponente Transistor4 { get; set => OnPropriedadeAlterada(ref field, value, nameof(Transistor4)); }
+    public IdentidadeComponente Transistor4 { get; set => OnPropriedadeAlterada(ref field, value, nameof(Transistor4)); } = new();
 
-    public IdentidadeComponente Transistor5 { get; set => OnPropriedadeAlterada(ref field, value, nameof(Transistor5)); }
+    public IdentidadeComponente Transistor5 { get; set => OnPropriedadeAlterada(ref field, value, nameof(Transistor5)); } = new();
 
-    public IdentidadeComponente Transistor6 { get; set => OnPropriedadeAlterada(ref field, value, nameof(Transistor6)); }
+    public IdentidadeComponente Transistor6 { get; set => OnPropriedadeAlterada(ref field, value, nameof(Transistor6)); } = new();
 
     protected override void PreenchendoComponenteTeorico(DispositivoControlando<ParametroTipoAplicacaoColheitaFlorestal> dispositivoControlando)
     {
@@ -111,11 +107,7 @@ public class ModeloAplicacaoControladorColheitaFlorestalHarvesterManual(Bus bus,
 
     protected override Task AlterarCorteSecao() => base.AlterarCorteSecao<AvisosHarvesterManual>();
 
-    /// <summary>
-    /// Sends ComandoAtual, not ComandoEditavel, so only the command already held as current is
-    /// passed to the base.
-    /// </summary>
-    protected override Task AlterarComando() => base.AlterarComando<ComandoHarvesterManual>(ComandoAtual);
+    protected override Task AlterarComando() => base.AlterarComando<ComandoHarvesterManual>(ComandoEditavel);
 
     protected override Task AlterarStatus() => base.AlterarStatus<AvisosHarvesterManual>();
 

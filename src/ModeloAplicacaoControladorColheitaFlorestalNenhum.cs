@@ -72,7 +72,7 @@ public class ModeloAplicacaoControladorColheitaFlorestalNenhum(Bus bus, MessageD
 
     protected override Task AlterarCorteSecao() => base.AlterarCorteSecao<AvisosColheitaFlorestalNenhum>();
 
-    protected override Task AlterarComando() => base.AlterarComando<ComandoColheitaFlorestalNenhum>(ComandoAtual);
+    protected override Task AlterarComando() => base.AlterarComando<ComandoColheitaFlorestalNenhum>(ComandoEditavel);
 
     protected override Task AlterarStatus() => base.AlterarStatus<AvisosColheitaFlorestalNenhum>();
 

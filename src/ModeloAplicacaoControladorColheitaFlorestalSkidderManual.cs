@@ -33,6 +33,11 @@ public class ModeloAplicacaoControladorColheitaFlorestalSkidderManual : ModeloAp
         ComandoEditavel = ComandoAtual.Clone();
         SensorPosicao = new IdentidadeComponente();
         Transistor1 = new IdentidadeComponente();
+        Transistor2 = new IdentidadeComponente();
+        Transistor3 = new IdentidadeComponente();
+        Transistor4 = new IdentidadeComponente();
+        Transistor5 = new IdentidadeComponente();
+        Transistor6 = new IdentidadeComponente();
     }
 
     /// <summary>
@@ -125,8 +130,7 @@ public class ModeloAplicacaoControladorColheitaFlorestalSkidderManual : ModeloAp
 
     protected override Task AlterarComando()
     {
-        // Sends ComandoAtual, not ComandoEditavel.
-        return base.AlterarComando<ComandoSkidderManual>(ComandoAtual);
+        return base.AlterarComando<ComandoSkidderManual>(ComandoEditavel);
     }
 
     protected override Task AlterarStatus()

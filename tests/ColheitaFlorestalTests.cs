@@ -4,6 +4,7 @@ using Solribex.Framework.Aplicacao.Messaging;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.DispositivosControlando;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.TiposAplicacao;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloColheitaFlorestal.ModeloControlador;
+using Solribex.Maquina.Controladores.Mensagens.ColheitaFlorestal;
 using Solribex.Maquina.Controladores.Mensagens.ColheitaFlorestal.ControlandoColheitaFlorestalHarvesterManual;
 using Solribex.Maquina.Controladores.Mensagens.ColheitaFlorestal.ControlandoColheitaFlorestalSkidderManual;
 using Solribex.Maquina.Controladores.ModeloAplicacao;
@@ -119,8 +120,6 @@ public sealed class ColheitaFlorestalTests : IDisposable
     public void OperationsReachTheControllerAndShowItsReply()
     {
         var (modelo, controlador) = Harvester();
-        ComandoHarvesterManual? eco = null;
-        Bus.Assinar<ComandoHarvesterManual>(comando => eco = comando);
 
         ICommand[] operacoes = [modelo.ComandoAlterarCorteSecao, modelo.ComandoAlterarStatus, modelo.ComandoAlterarParametros, modelo.ComandoAlterarContorno,
             modelo.ComandoAlterarLinha, modelo.ComandoAlterarReta, modelo.ComandoPausarLinha, modelo.ComandoCancelarLinha];
@@ -130,7 +129,6 @@ public sealed class ColheitaFlorestalTests : IDisposable
         modelo.ComandoAlterarComando.Execute(null);
 
         Assert.Equal([.. Enumerable.Repeat("Nenhum", 9), "SecaoInvalida"], Dialogos());
-        Assert.Equal(modelo.ComandoAtual, eco);
 
         modelo.ComandoFinalizar.Execute(null);
         controlador.AlterarVelocidade(3, 9, 9);
@@ -140,6 +138,18 @@ public sealed class ColheitaFlorestalTests : IDisposable
         Assert.Null(modelo.Controlador);
         Assert.Equal(ModeloAplicacaoControlador.Nenhum, modelo.Identidade);
         Assert.Equal([0f, 0f], modelo.Sensores.Valores);
+    }
+
+    [Theory]
+    [MemberData(nameof(CadaModelo))]
+    public void TheEditedCommandIsSent(Type tipo)
+    {
+        var (modelo, _) = Iniciar(tipo);
+        ((ComandoColheitaFlorestal)tipo.GetProperty("ComandoEditavel")!.GetValue(modelo)!).Ligado = true;
+
+        modelo.ComandoAlterarComando.Execute(null);
+
+        Assert.True(modelo.ComandoColheitaFlorestal.Ligado);
     }
 
     [Fact]
@@ -165,12 +175,16 @@ public sealed class ColheitaFlorestalTests : IDisposable
     public async Task ComponentsAreSentIntoTheFirstSixSections(Type tipo, int secoes)
     {
         var (modelo, _) = Iniciar(tipo, secoes);
+        modelo.ComandoAlteraComponentes.Execute(null);
+        var inicial = (await Bus.Enviar<DispositivoControlando?>(new PedidoObterDispositivoControlando(modelo.Identidade)))!;
+        Assert.All(inicial.Secoes.Take(6), secao => Assert.Equal(new IdentidadeComponente(), secao.ComponenteTeorico1.IdentidadeComponente));
+
         tipo.GetProperty("SensorPosicao")!.SetValue(modelo, new IdentidadeComponente(9));
         for (var porta = 1; porta <= 6; porta++) tipo.GetProperty($"Transistor{porta}")!.SetValue(modelo, new IdentidadeComponente((byte)porta));
 
         modelo.ComandoAlteraComponentes.Execute(null);
 
-        Assert.Equal(["Nenhum"], Dialogos());
+        Assert.Equal(["Nenhum", "Nenhum"], Dialogos());
         var dispositivo = (await Bus.Enviar<DispositivoControlando?>(new PedidoObterDispositivoControlando(modelo.Identidade)))!;
         Assert.Equal(new IdentidadeComponente(9), dispositivo.ComponenteTeoricoSensorPosicao.IdentidadeComponente);
         Assert.Equal(Enumerable.Range(1, secoes).Select(porta => porta <= 6 ? new IdentidadeComponente((byte)porta) : null),
