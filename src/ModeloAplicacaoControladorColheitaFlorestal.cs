@@ -58,7 +58,7 @@ public abstract class ModeloAplicacaoControladorColheitaFlorestal : ModeloAplica
   {
     // Each command runs with SynchronizationBehavior.Forbid; the command fields must be assigned
     // before Dispose casts them to SynchronizedCommand.
-    ComandoAlteraComponentes = new SynchronizedCommand(ComandoAlterarComponenColheitaFlorestalste, SynchronizationBehavior.Forbid, true);
+    ComandoAlteraComponentes = new SynchronizedCommand(ComandoAlterarComponentesColheitaFlorestal, SynchronizationBehavior.Forbid, true);
     ComandoAlteraParametro = new SynchronizedCommand(ComandoAlterarParametroColheitaFlorestal, SynchronizationBehavior.Forbid, true);
     ComandoAlteraMetas = new SynchronizedCommand(ComandoAlteraMetasColheitaFlorestal, SynchronizationBehavior.Forbid, true);
 
@@ -360,7 +360,7 @@ public abstract class ModeloAplicacaoControladorColheitaFlorestal : ModeloAplica
     await MessageDialog.ShowAsync(alterarDispositivoControlando.ToString()).NoSync();
   }
 
-  private async Task ComandoAlterarComponenColheitaFlorestalste()
+  private async Task ComandoAlterarComponentesColheitaFlorestal()
   {
     DispositivoControlando<ParametroTipoAplicacaoColheitaFlorestal>? dispositivoControlando = await ObterDispositivoControlando<ParametroTipoAplicacaoColheitaFlorestal>().WithSync();
 

@@ -93,11 +93,11 @@ public class ModeloAplicacaoControladorColheitaFlorestalNenhum(Bus bus, MessageD
     protected override void ComandoControladorAlterado<TComando>(TComando comando)
     {
         // Only a matching command type updates ComandoAtual; others are ignored.
-        if (comando is ComandoColheitaFlorestalNenhum comandoAbstratoControladorNenhum)
+        if (comando is ComandoColheitaFlorestalNenhum comandoColheitaFlorestalNenhum)
         {
             // Stores a clone so the held command is independent of the instance that was passed
             // in.
-            ComandoAtual = comandoAbstratoControladorNenhum.Clone();
+            ComandoAtual = comandoColheitaFlorestalNenhum.Clone();
         }
     }
 
