@@ -7,6 +7,7 @@ using Solribex.Mathematics.Model;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.DispositivosControlando;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloColheitaFlorestal.Alarmes;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloColheitaFlorestal.Indicadores;
+using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloColheitaFlorestal.ModeloControlador;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloColheitaFlorestal.Sensores;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloColheitaFlorestal.TiposAplicacao;
 using Solribex.Maquina.Controladores.Mensagens.ColheitaFlorestal;
@@ -26,11 +27,7 @@ namespace Solribex.Maquina.Controladores.ModeloAplicacao.ColheitaFlorestal;
 /// </summary>
 public class ModeloAplicacaoControladorColheitaFlorestalHarvesterManual(Bus bus, MessageDialog messageDialog, SynchronizationContext synchronizationContext) : ModeloAplicacaoControladorColheitaFlorestal(bus, messageDialog, synchronizationContext)
 {
-    /// <summary>
-    /// Variant byte 1 distinguishes this controller from the "none" variant (byte 0) under the same
-    /// application type identity.
-    /// </summary>
-    public override IdentidadeTipoControlador IdentidadeTipoControlador => new (IdentidadeTipoAplicacao, (byte) 1);
+    public override IdentidadeTipoControlador IdentidadeTipoControlador => new (IdentidadeTipoAplicacao, (byte) TipoControladorColheitaFlorestal.HarvesterManual);
 
     public override ComandoColheitaFlorestal ComandoColheitaFlorestal => ComandoAtual;
 

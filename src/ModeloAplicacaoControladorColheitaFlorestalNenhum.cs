@@ -6,6 +6,7 @@ using Solribex.Framework.Aplicacao.Messaging;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloBase.DispositivosControlando;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloColheitaFlorestal.Alarmes;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloColheitaFlorestal.Indicadores;
+using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloColheitaFlorestal.ModeloControlador;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloColheitaFlorestal.Sensores;
 using Solribex.Maquina.Cadastro.DominioControlador.Mensagens.ModuloColheitaFlorestal.TiposAplicacao;
 using Solribex.Maquina.Controladores.Mensagens.ColheitaFlorestal;
@@ -24,10 +25,7 @@ namespace Solribex.Maquina.Controladores.ModeloAplicacao.ColheitaFlorestal;
 /// </summary>
 public class ModeloAplicacaoControladorColheitaFlorestalNenhum(Bus bus, MessageDialog messageDialog, SynchronizationContext synchronizationContext) : ModeloAplicacaoControladorColheitaFlorestal(bus, messageDialog, synchronizationContext)
 {
-    /// <summary>
-    /// Variant byte 0 identifies the "none" controller under the shared application type.
-    /// </summary>
-    public override IdentidadeTipoControlador IdentidadeTipoControlador => new (IdentidadeTipoAplicacao, (byte) 0);
+    public override IdentidadeTipoControlador IdentidadeTipoControlador => new (IdentidadeTipoAplicacao, (byte) TipoControladorColheitaFlorestal.Nenhum);
 
     public override ComandoColheitaFlorestal ComandoColheitaFlorestal => ComandoAtual;
 
